@@ -580,28 +580,32 @@ namespace CpcpServiceStandIn
             Call(destination, CpcpCallBackFlags.ReceiveDataAsyncStatusCallbackSet, channel => channel.svcReceiveDataAsyncStatus((int)result, status));
         }
 
+        private svcCallStatusNm DataTransfer(string applicationHandle, string identifier, out svcDataStatusInfoNm status)
+        {
+            status = null;
+            return Find(applicationHandle) == null ? Unknown("application handle", applicationHandle)
+                 : !dataTransfers.TryGetValue(identifier ?? "", out status) ? Unknown("identifier", identifier)
+                 : Success();
+        }
+
         public svcGetSendDataStatusResponse svcGetSendDataStatus(svcGetSendDataStatusRequest request)
         {
             Log("svcGetSendDataStatus " + request.identifier);
-            svcDataStatusInfoNm status = null;
-            svcCallStatusNm result = Find(request.applicationHandle) == null ? Unknown("application handle", request.applicationHandle)
-                                   : !dataTransfers.TryGetValue(request.identifier ?? "", out status) ? Unknown("identifier", request.identifier)
-                                   : Success();
-            return new svcGetSendDataStatusResponse { svcGetSendDataStatusResult = result, dataStatus = status };
+            svcGetSendDataStatusResponse response = new svcGetSendDataStatusResponse();
+            response.svcGetSendDataStatusResult = DataTransfer(request.applicationHandle, request.identifier, out response.dataStatus);
+            return response;
         }
 
         public svcCancelSendDataResponse svcCancelSendData(svcCancelSendDataRequest request)
         {
             Log("svcCancelSendData " + request.identifier);
-            svcDataStatusInfoNm status = null;
-            svcCallStatusNm result = Find(request.applicationHandle) == null ? Unknown("application handle", request.applicationHandle)
-                                   : !dataTransfers.TryGetValue(request.identifier ?? "", out status) ? Unknown("identifier", request.identifier)
-                                   : Success();
-            if (status != null)
+            svcCancelSendDataResponse response = new svcCancelSendDataResponse();
+            response.svcCancelSendDataResult = DataTransfer(request.applicationHandle, request.identifier, out response.dataStatus);
+            if (response.dataStatus != null)
             {
-                Finish(ref status.statusNm, (int)DataStatus.CANCELLED);
+                Finish(ref response.dataStatus.statusNm, (int)DataStatus.CANCELLED);
             }
-            return new svcCancelSendDataResponse { svcCancelSendDataResult = result, dataStatus = status };
+            return response;
         }
         #endregion
 
