@@ -294,6 +294,17 @@ namespace CpcpServiceStandIn
             return new svcDeviceDescriptionNm { deviceHandleNm = deviceHandle, deviceTypesNm = types, metadataVersionNm = 1 };
         }
 
+        /// <summary>
+        /// Looks up a transfer of a known application by its identifier.
+        /// </summary>
+        private svcCallStatusNm Transfer<T>(ConcurrentDictionary<string, T> transfers, string applicationHandle, string identifier, out T status) where T : class
+        {
+            status = null;
+            return Find(applicationHandle) == null ? Unknown("application handle", applicationHandle)
+                 : !transfers.TryGetValue(identifier ?? "", out status) ? Unknown("identifier", identifier)
+                 : Success();
+        }
+
         private svcCommChannelDesriptionNm Channel(string identifier)
         {
             lock (channels)
@@ -580,19 +591,11 @@ namespace CpcpServiceStandIn
             Call(destination, CpcpCallBackFlags.ReceiveDataAsyncStatusCallbackSet, channel => channel.svcReceiveDataAsyncStatus((int)result, status));
         }
 
-        private svcCallStatusNm DataTransfer(string applicationHandle, string identifier, out svcDataStatusInfoNm status)
-        {
-            status = null;
-            return Find(applicationHandle) == null ? Unknown("application handle", applicationHandle)
-                 : !dataTransfers.TryGetValue(identifier ?? "", out status) ? Unknown("identifier", identifier)
-                 : Success();
-        }
-
         public svcGetSendDataStatusResponse svcGetSendDataStatus(svcGetSendDataStatusRequest request)
         {
             Log("svcGetSendDataStatus " + request.identifier);
             svcGetSendDataStatusResponse response = new svcGetSendDataStatusResponse();
-            response.svcGetSendDataStatusResult = DataTransfer(request.applicationHandle, request.identifier, out response.dataStatus);
+            response.svcGetSendDataStatusResult = Transfer(dataTransfers, request.applicationHandle, request.identifier, out response.dataStatus);
             return response;
         }
 
@@ -600,7 +603,7 @@ namespace CpcpServiceStandIn
         {
             Log("svcCancelSendData " + request.identifier);
             svcCancelSendDataResponse response = new svcCancelSendDataResponse();
-            response.svcCancelSendDataResult = DataTransfer(request.applicationHandle, request.identifier, out response.dataStatus);
+            response.svcCancelSendDataResult = Transfer(dataTransfers, request.applicationHandle, request.identifier, out response.dataStatus);
             if (response.dataStatus != null)
             {
                 Finish(ref response.dataStatus.statusNm, (int)DataStatus.CANCELLED);
@@ -677,20 +680,11 @@ namespace CpcpServiceStandIn
             Call(destination, CpcpCallBackFlags.ReceiveFileStatusCallbackSet, channel => channel.svcReceiveFileStatus((int)result, status));
         }
 
-        private svcCallStatusNm FileTransfer(string applicationHandle, svcFileDescriptionNm descriptor, out svcFileStatusInfoNm status)
-        {
-            status = null;
-            string identifier = descriptor == null ? null : descriptor.identifierNm;
-            return Find(applicationHandle) == null ? Unknown("application handle", applicationHandle)
-                 : !fileTransfers.TryGetValue(identifier ?? "", out status) ? Unknown("identifier", identifier)
-                 : Success();
-        }
-
         public svcGetFileStatusResponse svcGetFileStatus(svcGetFileStatusRequest request)
         {
             Log("svcGetFileStatus");
             svcGetFileStatusResponse response = new svcGetFileStatusResponse();
-            response.svcGetFileStatusResult = FileTransfer(request.applicationHandle, request.fileDescriptor, out response.returnInfo);
+            response.svcGetFileStatusResult = Transfer(fileTransfers, request.applicationHandle, request.fileDescriptor == null ? null : request.fileDescriptor.identifierNm, out response.returnInfo);
             return response;
         }
 
@@ -698,7 +692,7 @@ namespace CpcpServiceStandIn
         {
             Log("svcCancelSendFile");
             svcCancelSendFileResponse response = new svcCancelSendFileResponse();
-            response.svcCancelSendFileResult = FileTransfer(request.applicationHandle, request.fileDescriptor, out response.returnInfo);
+            response.svcCancelSendFileResult = Transfer(fileTransfers, request.applicationHandle, request.fileDescriptor == null ? null : request.fileDescriptor.identifierNm, out response.returnInfo);
             if (response.returnInfo != null)
             {
                 Finish(ref response.returnInfo.statusNm, (int)FileStatus.CANCELLED);
