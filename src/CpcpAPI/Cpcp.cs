@@ -393,9 +393,11 @@ namespace CpcpAPI
             // still receive notices. Handlers run on the thread that delivers the notice, in
             // subscription order, and an exception from one stops the rest and propagates to that
             // caller.
-            if (this.commChanChangedNotificationHandler != null)
+            // Read once, so a handler removed on another thread after the check is not called as null.
+            CommChanChangedNotificationHandler handler = this.commChanChangedNotificationHandler;
+            if (handler != null)
             {
-                this.commChanChangedNotificationHandler(commChanChangedEvent);
+                handler(commChanChangedEvent);
             }
         }
 
@@ -404,9 +406,10 @@ namespace CpcpAPI
         {
             // Same as the comm channel notice: no subscribers means the notice is dropped, and
             // handlers run synchronously on the delivering thread.
-            if (this.shutdownNotificationHandler != null)
+            ShutdownNotificationHandler handler = this.shutdownNotificationHandler;
+            if (handler != null)
             {
-                this.shutdownNotificationHandler();
+                handler();
             }
         }
 

@@ -248,8 +248,10 @@ namespace CpcpAPI
                 // succeeds it stays null.
                 m_appHandle = svcAppDesc.applicationHandle;
 
-                // Calling RegisterApplication again creates another worker. Any earlier worker
-                // keeps running until it is cancelled.
+                // Calling RegisterApplication again creates another worker. The earlier worker is
+                // cancelled first, since this field is its only reference.
+                if (keepaliveBW != null)
+                    keepaliveBW.CancelAsync();
                 keepaliveBW = new BackgroundWorker();
                 keepaliveBW.WorkerSupportsCancellation = true;
                 keepaliveBW.WorkerReportsProgress = false;
