@@ -227,7 +227,7 @@ namespace CpcpAPI
                 }
 
                 // The description is passed by ref because the service may fill in or replace
-                // applicationHandle. The stored handle at line 197 is read back from it.
+                // applicationHandle. The handle stored below is read back from it.
                 CpcpServiceProxy.svcCallStatusNm cpcpStatus = cpcpClient.svcRegisterApplication(ref svcAppDesc, cpcpDeviceTypes, svcCC, callbackFlags);
                 if (cpcpStatus.errorCodeNm != (int)CpcpError.CPCP_NO_ERROR)
                 {
@@ -304,7 +304,7 @@ namespace CpcpAPI
                     // The loop ends only on cancellation or an exception. An exception thrown here
                     // ends the worker, and BackgroundWorker records it as the completion error
                     // instead of raising it on the caller's thread.
-                    while ((!bw.CancellationPending))
+                    while (!bw.CancellationPending)
                     {
                         Thread.Sleep(500);
                         if (sw.Elapsed > pingTime)
@@ -553,18 +553,18 @@ namespace CpcpAPI
                 {
                     commChannelDesc = new CommChannelDescription[svcCommChannels.GetLength(0)];
                     int i = 0;
-                    foreach (CpcpServiceProxy.svcCommChannelDesriptionNm dest in svcCommChannels)
+                    foreach (CpcpServiceProxy.svcCommChannelDesriptionNm channel in svcCommChannels)
                     {
                         CommChannelDescription ccDesc = new CommChannelDescription();
-                        ccDesc.type = (CommChannelType)dest.typeNm;
-                        ccDesc.identifier = dest.identifierNm;
-                        ccDesc.name = dest.nameNm;
-                        ccDesc.state = (CommChannelState)dest.stateNm;
-                        ccDesc.configuration.ipV4addr = dest.configuationNm.ipV4addressNm;
-                        ccDesc.configuration.ipV6addr = dest.configuationNm.ipV6addressNm;
-                        ccDesc.configuration.port = dest.configuationNm.portNm;
-                        ccDesc.configuration.ssid = dest.configuationNm.ssidNm;
-                        ccDesc.configuration.domainName = dest.configuationNm.domainNameNm;
+                        ccDesc.type = (CommChannelType)channel.typeNm;
+                        ccDesc.identifier = channel.identifierNm;
+                        ccDesc.name = channel.nameNm;
+                        ccDesc.state = (CommChannelState)channel.stateNm;
+                        ccDesc.configuration.ipV4addr = channel.configuationNm.ipV4addressNm;
+                        ccDesc.configuration.ipV6addr = channel.configuationNm.ipV6addressNm;
+                        ccDesc.configuration.port = channel.configuationNm.portNm;
+                        ccDesc.configuration.ssid = channel.configuationNm.ssidNm;
+                        ccDesc.configuration.domainName = channel.configuationNm.domainNameNm;
                         commChannelDesc[i++] = ccDesc;
                     }
                 }
@@ -740,12 +740,12 @@ namespace CpcpAPI
         {
             try
             {
-                CpcpServiceProxy.svcMultiTypeNm mnm;
-                CpcpServiceProxy.svcCallStatusNm cpcpStatus = cpcpClient.svcSendDataCommon(m_appHandle, destinationHandle, metadata, sendBuffer, async, out mnm);
+                CpcpServiceProxy.svcMultiTypeNm multiType;
+                CpcpServiceProxy.svcCallStatusNm cpcpStatus = cpcpClient.svcSendDataCommon(m_appHandle, destinationHandle, metadata, sendBuffer, async, out multiType);
                 if (cpcpStatus.errorCodeNm == (int)CpcpError.CPCP_NO_ERROR)
                 {
-                    if (async) return (string)mnm.Value;
-                    else return (byte[])mnm.Value;
+                    if (async) return (string)multiType.Value;
+                    else return (byte[])multiType.Value;
                 }
                 else
                 {
