@@ -602,7 +602,7 @@ namespace CpcpAPI
         /// 
         public DeviceDescription FindDeviceByUrl(string destinationAddress, string deviceTypes)
         {
-            DeviceDescription info = new DeviceDescription();
+            DeviceDescription info;
             string error = null;
             string newDestinationAddress = null;
                        
@@ -928,7 +928,7 @@ namespace CpcpAPI
             {
                 int result = 0;
                 int capacity = 1024;
-                StringBuilder sb = new StringBuilder(1024);
+                StringBuilder sb = new StringBuilder(capacity);
                 string testFileName = "";
 
                 // Length > 2 needs something after "X:". A bare "C:" falls to the plain
@@ -940,9 +940,9 @@ namespace CpcpAPI
                     // a path is always reported as missing.
                     if (c >= 'A' && c <= 'Z')
                     {
-                        // Only the two-character drive name ("Z:") is looked up. capacity is in
-                        // characters and matches the builder's 1024, and 0 means the remote name
-                        // was written into sb.
+                        // Only the two-character drive name ("Z:") is looked up. capacity is the
+                        // builder's size in characters, and 0 means the remote name was written
+                        // into sb.
                         result = WNetGetConnection(filePathName.Substring(0, 2), sb, ref capacity);
                         if (result == 0)
                         {
@@ -1043,10 +1043,9 @@ namespace CpcpAPI
                 throw new CpcpException(e);
             }
 
-            FileDescription info = null;
             // Sends the path resolved by CheckFileExists, which for a mapped drive is the share
             // path, not the caller's string.
-            info = cpcpSvc.SendFileAsync(destinationHandle, metadata, newFilePathName);        
+            FileDescription info = cpcpSvc.SendFileAsync(destinationHandle, metadata, newFilePathName);        
             return info;
         }
 
