@@ -8,14 +8,14 @@ using Xunit;
 namespace CpcpAPI.Tests
 {
     /// <summary>
-    /// Each job of Cpcp, run through the stand-in.
+    /// Each operation of Cpcp, run through the stand-in.
     /// </summary>
     [Collection("Stand-in")]
-    public class JobsTests
+    public class OperationsTests
     {
         private readonly StandInFixture f;
 
-        public JobsTests(StandInFixture fixture)
+        public OperationsTests(StandInFixture fixture)
         {
             f = fixture;
         }
@@ -215,7 +215,7 @@ namespace CpcpAPI.Tests
 
             // Reported by the service: a destination without the callback, an unknown handle or identifier.
             Assert.Equal(CpcpError.CPCP_OPERATION_NOT_SUPPORTED, Fails(() => f.alpha.cpcp.SendData(f.gamma.handle, null, null)).args.error);
-            Assert.Equal(CpcpError.CPCP_OPERATION_NOT_SUPPORTED, Fails(() => f.alpha.cpcp.SendFileAsync(f.gamma.handle, null, typeof(JobsTests).Assembly.Location)).args.error);
+            Assert.Equal(CpcpError.CPCP_OPERATION_NOT_SUPPORTED, Fails(() => f.alpha.cpcp.SendFileAsync(f.gamma.handle, null, typeof(OperationsTests).Assembly.Location)).args.error);
             Assert.Equal(CpcpError.CPCP_BAD_PARAMETER, Fails(() => f.alpha.cpcp.GetApplicationMetadata(Guid.NewGuid().ToString())).args.error);
             Assert.Equal(CpcpError.CPCP_BAD_PARAMETER, Fails(() => f.alpha.cpcp.GetSendDataStatus("unknown")).args.error);
             Assert.Equal(CpcpError.CPCP_BAD_PARAMETER, Fails(() => f.alpha.cpcp.SetCommChannel("unknown", true)).args.error);
