@@ -154,31 +154,31 @@ namespace CpcpAPI
             add
             {
                 CommChanChangedNotificationHandler current = commChanChangedNotificationHandler;
-                CommChanChangedNotificationHandler temp;
+                CommChanChangedNotificationHandler snapshot;
                 do
                 {
-                    temp = current;
+                    snapshot = current;
                     // Delegates are immutable, so adding builds a new combined delegate and
                     // publishes it only if the field still holds the snapshot it was built from.
                     // If another thread changed the field in between, CompareExchange returns that
                     // newer value and the loop retries on it, so no concurrent add or remove is
                     // lost.
-                    CommChanChangedNotificationHandler newComparand = (CommChanChangedNotificationHandler)System.Delegate.Combine(temp, value);
-                    current = Interlocked.CompareExchange(ref commChanChangedNotificationHandler, newComparand, temp);
-                } while (current != temp);
+                    CommChanChangedNotificationHandler updated = (CommChanChangedNotificationHandler)System.Delegate.Combine(snapshot, value);
+                    current = Interlocked.CompareExchange(ref commChanChangedNotificationHandler, updated, snapshot);
+                } while (current != snapshot);
             }
             remove
             {
                 CommChanChangedNotificationHandler current = commChanChangedNotificationHandler;
-                CommChanChangedNotificationHandler temp;
+                CommChanChangedNotificationHandler snapshot;
                 do
                 {
-                    temp = current;
+                    snapshot = current;
                     // Same retry loop as add. Removing a handler that was never added returns the
                     // delegate unchanged, so the exchange succeeds with no effect.
-                    CommChanChangedNotificationHandler newComparand = (CommChanChangedNotificationHandler)System.Delegate.Remove(temp, value);
-                    current = Interlocked.CompareExchange(ref commChanChangedNotificationHandler, newComparand, temp);
-                } while (current != temp);
+                    CommChanChangedNotificationHandler updated = (CommChanChangedNotificationHandler)System.Delegate.Remove(snapshot, value);
+                    current = Interlocked.CompareExchange(ref commChanChangedNotificationHandler, updated, snapshot);
+                } while (current != snapshot);
             }
         }
         private CommChanChangedNotificationHandler commChanChangedNotificationHandler;
@@ -192,26 +192,26 @@ namespace CpcpAPI
             add
             {
                 ShutdownNotificationHandler current = shutdownNotificationHandler;
-                ShutdownNotificationHandler temp;
+                ShutdownNotificationHandler snapshot;
                 do
                 {
-                    temp = current;
+                    snapshot = current;
                     // Lock-free combine with retry, as for the comm channel event: a subscription
                     // made concurrently on another thread is never overwritten.
-                    ShutdownNotificationHandler newComparand = (ShutdownNotificationHandler)System.Delegate.Combine(temp, value);
-                    current = Interlocked.CompareExchange(ref shutdownNotificationHandler, newComparand, temp);
-                } while (current != temp);
+                    ShutdownNotificationHandler updated = (ShutdownNotificationHandler)System.Delegate.Combine(snapshot, value);
+                    current = Interlocked.CompareExchange(ref shutdownNotificationHandler, updated, snapshot);
+                } while (current != snapshot);
             }
             remove
             {
                 ShutdownNotificationHandler current = shutdownNotificationHandler;
-                ShutdownNotificationHandler temp;
+                ShutdownNotificationHandler snapshot;
                 do
                 {
-                    temp = current;
-                    ShutdownNotificationHandler newComparand = (ShutdownNotificationHandler)System.Delegate.Remove(temp, value);
-                    current = Interlocked.CompareExchange(ref shutdownNotificationHandler, newComparand, temp);
-                } while (current != temp);
+                    snapshot = current;
+                    ShutdownNotificationHandler updated = (ShutdownNotificationHandler)System.Delegate.Remove(snapshot, value);
+                    current = Interlocked.CompareExchange(ref shutdownNotificationHandler, updated, snapshot);
+                } while (current != snapshot);
             }
         }
         private ShutdownNotificationHandler shutdownNotificationHandler;
